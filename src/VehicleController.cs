@@ -303,8 +303,10 @@ public class VehicleController : MonoBehaviour {
 	}
 	
 	void WheelUpdate(WheelControl wheel) {
-		// Motor torque is written for every wheel; a wheel with Torque 0 simply gets none.
-		wheel.Collider.motorTorque = wheel.Torque * Input.GetAxis(ThrottleAxisName);
+		// Motor torque is written only for wheels with torque; the others keep theirs.
+		if(wheel.HasTorque) {
+			wheel.Collider.motorTorque = wheel.Torque * Input.GetAxis(ThrottleAxisName);
+		}
 		if(wheel.HasEBrake) {
 			// Brake torque follows the button's axis value, so a button applies full EBrakePower
 			// while held and zero when released.
