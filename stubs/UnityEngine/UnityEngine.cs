@@ -55,6 +55,7 @@ namespace UnityEngine {
 	}
 
 	public struct Quaternion {
+		const float radians = (float)(Math.PI / 180);
 		N.Quaternion value;
 
 		Quaternion(N.Quaternion value) {
@@ -65,12 +66,11 @@ namespace UnityEngine {
 
 		// Degrees, turned about z, then x, then y.
 		public static Quaternion Euler(float x, float y, float z) {
-			const float radians = (float)(Math.PI / 180);
 			return new Quaternion(N.Quaternion.CreateFromYawPitchRoll(y * radians, x * radians, z * radians));
 		}
 
 		internal static Quaternion AngleAxis(float angle, Vector3 axis) {
-			return new Quaternion(N.Quaternion.CreateFromAxisAngle(N.Vector3.Normalize(new N.Vector3(axis.x, axis.y, axis.z)), angle * (float)(Math.PI / 180)));
+			return new Quaternion(N.Quaternion.CreateFromAxisAngle(N.Vector3.Normalize(new N.Vector3(axis.x, axis.y, axis.z)), angle * radians));
 		}
 
 		public static Quaternion operator *(Quaternion a, Quaternion b) { return new Quaternion(a.value * b.value); }
