@@ -99,7 +99,8 @@ namespace UnityEngine {
 		}
 
 		public void Rotate(Vector3 axis, float angle, Space relativeTo) {
-			rotation = relativeTo == Space.Self ? rotation * Quaternion.AngleAxis(angle, axis) : Quaternion.AngleAxis(angle, axis) * rotation;
+			Quaternion turn = Quaternion.AngleAxis(angle, axis);
+			rotation = relativeTo == Space.Self ? rotation * turn : turn * rotation;
 		}
 	}
 
