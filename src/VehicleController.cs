@@ -135,9 +135,9 @@ public class VehicleController : MonoBehaviour {
 		// Airborne means no wheel collider reports contact. Steering yaws and rolls together,
 		// throttle pitches, scaled by frame time.
 		if(HasInAirControl && !OnGround()) {
-			transform.Rotate(Vector3.down, -Input.GetAxis(SteeringAxisName) * InAirYawSpeed * Time.deltaTime, Space.Self);
-			transform.Rotate(Vector3.right, -Input.GetAxis(ThrottleAxisName) * InAirPitchSpeed * Time.deltaTime, Space.Self);
-			transform.Rotate(Vector3.forward, -Input.GetAxis(SteeringAxisName) * InAirRollSpeed * Time.deltaTime, Space.Self);
+			transform.Rotate(Vector3.down, -GetAxis(SteeringAxisName) * InAirYawSpeed * Time.deltaTime, Space.Self);
+			transform.Rotate(Vector3.right, -GetAxis(ThrottleAxisName) * InAirPitchSpeed * Time.deltaTime, Space.Self);
+			transform.Rotate(Vector3.forward, -GetAxis(SteeringAxisName) * InAirRollSpeed * Time.deltaTime, Space.Self);
 		}
 		
 		// Wheels are aligned after in-air rotation so the meshes follow the body's new orientation
@@ -305,15 +305,20 @@ public class VehicleController : MonoBehaviour {
 	void WheelUpdate(WheelControl wheel) {
 		// Motor torque is written only for wheels with torque; the others keep theirs.
 		if(wheel.HasTorque) {
-			wheel.Collider.motorTorque = wheel.Torque * Input.GetAxis(ThrottleAxisName);
+			wheel.Collider.motorTorque = wheel.Torque * GetAxis(ThrottleAxisName);
 		}
 		if(wheel.HasEBrake) {
 			// Brake torque follows the button's axis value, so a button applies full EBrakePower
 			// while held and zero when released.
-			wheel.Collider.brakeTorque = EBrakePower * Input.GetAxis(EBrakeButtonName);
+			wheel.Collider.brakeTorque = EBrakePower * GetAxis(EBrakeButtonName);
 		}
 		if(wheel.HasSteering) {
-			wheel.Collider.steerAngle = wheel.SteerAngle * Input.GetAxis(SteeringAxisName);
+			wheel.Collider.steerAngle = wheel.SteerAngle * GetAxis(SteeringAxisName);
 		}
+	}
+	
+	// An input left unnamed reads as 0, as Initialize only warns of it; Input.GetAxis throws for it.
+	float GetAxis(string axisName) {
+		return string.IsNullOrEmpty(axisName) ? 0 : Input.GetAxis(axisName);
 	}
 }

@@ -92,16 +92,24 @@ public class ScriptTests {
 		Assert.Equal(0, car.Wheels[2].Collider.steerAngle);
 	}
 
-	[Fact]
-	public void TrailerWithoutInputNamesRuns() {
+	// Unnamed inputs read as 0, in the air too, whether or not the wheels still use them.
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void VehicleWithoutInputNamesRuns(bool wheelsUseInputs) {
 		car.ThrottleAxisName = car.SteeringAxisName = car.EBrakeButtonName = "";
 		foreach(WheelControl wheel in car.Wheels) {
-			wheel.HasTorque = wheel.HasSteering = wheel.HasEBrake = false;
+			if(!wheelsUseInputs) {
+				wheel.HasTorque = wheel.HasSteering = wheel.HasEBrake = false;
+			}
+			wheel.Collider.isGrounded = false;
 		}
 		Program.Send("Awake", car.gameObject);
 		Program.Frames(1, car.gameObject);
 		Assert.True(car.IsInitialized);
 		Assert.Equal(0, car.Wheels[2].Collider.motorTorque);
+		Assert.Equal(12, car.Wheels[0].Rotation, 3);
+		Assert.Equal(Quaternion.identity, car.transform.rotation);
 	}
 
 	[Fact]
